@@ -15,8 +15,9 @@ public class BuilderBuyButton : MonoBehaviour {
     public void BuyIfPossible()
     {
         var container = MM_Manager.instance.userContainer;
-        // currentCost is read but not compared, so saving goes ahead at any cost.
         var cost = BuilderManager.instance.currentCost;
+        if (!container.PayCurrency(cost))
+            return;
  
         int currentSlot = MM_Manager.instance.GetActiveMonsterSlot();
         // Saves to the active slot before the builder closes, so listeners on OnBuyMonster can

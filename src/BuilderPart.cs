@@ -208,7 +208,7 @@ public class BuilderPart : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
         BuilderManager.instance.RecomputeMonsterStats();
     }
 
-    public IEnumerable EmptySockets
+    public IEnumerable<BuilderSocket> EmptySockets
     {
         get
         {

@@ -40,6 +40,9 @@ public class SelectCinemachineCameraList : MonoBehaviour
             }
         }
 
+        // The selected camera is the live one: it gets the highest priority.
+        for (int i = 0; i < vCameras.Count; i++)
+            vCameras[i].Priority = i == indexCamera ? 11 : 10;
 
     }
 }

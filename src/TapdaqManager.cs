@@ -191,6 +191,7 @@ public class TapdaqManager : MonoBehaviour
 
     private void OnDisable()
     {
+        TDCallbacks.AdClosed -= OnAdClosed;
         TDCallbacks.RewardVideoValidated -= OnRewardVideoValidated;
         TDCallbacks.TapdaqConfigLoaded -= OnTapdaqConfigLoaded;
         TDCallbacks.TapdaqConfigFailedToLoad -= OnTapdaqConfigFailToLoad;

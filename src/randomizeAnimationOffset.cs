@@ -7,6 +7,7 @@ public class randomizeAnimationOffset : MonoBehaviour {
 
     void Start() {
         var animator = GetComponent<Animator>();
+        animator.Play(animator.GetCurrentAnimatorStateInfo(0).fullPathHash, 0, Random.Range(0f, 1f));
     }
 
     void Update() {
