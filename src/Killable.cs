@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Hit points of the player or of a monster part. A monster part that dies is removed, and a monster
-/// whose body dies is removed whole; the player stays in place for the death screen.
+/// Hit points of the player or of a monster part. A monster part that dies is removed; a monster whose
+/// body dies is switched off whole and its Killables destroyed; the player stays in place for the death screen.
 /// </summary>
 public class Killable : MonoBehaviour
 {
@@ -33,8 +33,17 @@ public class Killable : MonoBehaviour
         hp = 0;
 
         var mind = GetComponentInParent<MonsterMind>();
-        if (mind != null)
-            Destroy(mind.body == gameObject ? mind.transform.root.gameObject : gameObject);
+        if (mind != null && mind.body != gameObject)
+            Destroy(gameObject);
+        else if (mind != null)
+        {
+            // The monster's object stays, switched off, for the quest conditions that hold it
+            // (DeathCondition waits for its Killables to be destroyed while it still exists).
+            var monster = mind.transform.root.gameObject;
+            foreach (var killable in monster.GetComponentsInChildren<Killable>(true))
+                Destroy(killable);
+            monster.SetActive(false);
+        }
     }
 
     public void RestoreToMaxHP()
