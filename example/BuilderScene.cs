@@ -72,6 +72,7 @@ public class BuilderScene
         punch.damageTrigger = trigger;
         punch.puncher = body;
         punch.limbRoot = body;
+        punch.attackFeedbackPrefab = EngineHost.Prefab("Punch");
         prefab.AddComponent<InfoForBuildMode>().pivotPosition = Child(prefab, "Pivot", new Vector2(-0.5f, 0));
         return prefab;
     }
