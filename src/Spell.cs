@@ -24,8 +24,8 @@ public class Spell
         var player = PlatformerCharacter2D.player;
         if (spellPrefab != null)
         {
-            // aimDirection is mirrored by facing; turning it back gives the world direction.
-            Vector2 aim = new Vector2(player.aimDirection.x * player.transform.right.x, player.aimDirection.y);
+            // The controls' cast direction: the aim, or with aiming off the facing, tilted up a slope.
+            Vector2 aim = player.GetComponent<PlatformerControls>().getCastDirection();
             float angle = Mathf.Atan2(aim.y, aim.x) * Mathf.Rad2Deg;
             Object.Instantiate(spellPrefab, player.position, Quaternion.Euler(0, 0, angle));
         }

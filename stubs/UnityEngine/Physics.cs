@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's physics (UnityEngine: Rigidbody2D, Collider2D and its shapes, joints,
 // ConstantForce2D, Physics2D queries, Collision2D, Rigidbody). Not Unity: bodies integrate velocity and
-// forces each physics step, and queries test collider bounds; there is no collision response, and contacts
-// are sent by the host (EngineHost) as the physics engine would send them.
+// forces each physics step, overlap queries test collider bounds and raycasts the box turned with its
+// collider; there is no collision response, and contacts are sent by the host (EngineHost) as the physics
+// engine would send them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -258,14 +259,17 @@ namespace UnityEngine
             var best = new RaycastHit2D { distance = float.PositiveInfinity };
             foreach (var c in Colliders(layerMask))
             {
-                var b = c.bounds;
+                // Tested in the collider's own frame, so a turned box (a slope) gives its face's normal.
+                var tr = c.transform;
+                Vector2 bMin = c.offset - c.LocalSize / 2, bMax = c.offset + c.LocalSize / 2;
+                Vector2 lOrigin = tr.InverseTransformPoint(origin), lDir = tr.InverseTransformVector(direction);
                 float tMin = 0, tMax = distance;
-                Vector2 normal = -direction;
+                Vector2 normal = -lDir;
                 bool hit = true;
                 for (int axis = 0; axis < 2 && hit; axis++)
                 {
-                    float o = axis == 0 ? origin.x : origin.y, d = axis == 0 ? direction.x : direction.y;
-                    float lo = axis == 0 ? b.min.x : b.min.y, hi = axis == 0 ? b.max.x : b.max.y;
+                    float o = axis == 0 ? lOrigin.x : lOrigin.y, d = axis == 0 ? lDir.x : lDir.y;
+                    float lo = axis == 0 ? bMin.x : bMin.y, hi = axis == 0 ? bMax.x : bMax.y;
                     if (Math.Abs(d) < 1e-9f) { hit = o >= lo && o <= hi; continue; }
                     float t1 = (lo - o) / d, t2 = (hi - o) / d;
                     var n = axis == 0 ? new Vector2(d > 0 ? -1 : 1, 0) : new Vector2(0, d > 0 ? -1 : 1);
@@ -275,7 +279,7 @@ namespace UnityEngine
                     hit = tMin <= tMax;
                 }
                 if (hit && tMin < best.distance)
-                    best = new RaycastHit2D { collider = c, distance = tMin, point = origin + direction * tMin, normal = normal };
+                    best = new RaycastHit2D { collider = c, distance = tMin, point = origin + direction * tMin, normal = ((Vector2)tr.TransformDirection(normal)).normalized };
             }
             return best.collider != null ? best : default;
         }
