@@ -23,6 +23,12 @@ public class SpellCollection : MonoBehaviour
     public void SetSpell(int slot, Spell spell, Loot loot)
     {
         spells[slot] = spell;
-        SpellLoot[slot] = loot;
+        // The picked loot object goes away, so the slot keeps its data on a Loot of its own, to drop it later.
+        if (SpellLoot[slot] == null || SpellLoot[slot].gameObject != gameObject)
+            SpellLoot[slot] = gameObject.AddComponent<Loot>();
+        SpellLoot[slot].itemName = loot.itemName;
+        SpellLoot[slot].flavourText = loot.flavourText;
+        SpellLoot[slot].spell = loot.spell;
+        SpellLoot[slot].icon = loot.icon;
     }
 }

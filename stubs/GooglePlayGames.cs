@@ -8,7 +8,8 @@ namespace GooglePlayGames
 {
     public class PlayGamesPlatform : Local
     {
-        public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
+        public static PlayGamesPlatform Instance { get; private set; } = new PlayGamesPlatform();
+        static PlayGamesPlatform() { EngineHost.resetHooks.Add(() => Instance = new PlayGamesPlatform()); }
         public static PlayGamesPlatform Activate()
         {
             Social.Active = Instance;

@@ -31,6 +31,7 @@ namespace Tapdaq
         public static event Action<TDAdError> TapdaqConfigFailedToLoad;
         public static event Action<TDAdEvent> AdClosed;
         public static event Action<TDVideoReward> RewardVideoValidated;
+        static TDCallbacks() { EngineHost.resetHooks.Add(() => { TapdaqConfigLoaded = null; AdClosed = null; RewardVideoValidated = null; }); }
 
         internal static void ConfigLoaded() => TapdaqConfigLoaded?.Invoke();
         internal static void Closed(TDAdEvent e) => AdClosed?.Invoke(e);
