@@ -329,7 +329,7 @@ public class RunnerTests : GameTest
         Assert.True(mind.body.GetComponent<Killable>().dead && shield.killSound.isPlaying);
         Assert.False(pc.GetComponent<Killable>().dead);
         H.Step(1);
-        Assert.True(mind == null);
+        Assert.False(mind.gameObject.activeSelf);
     }
 
     [Fact]
@@ -353,7 +353,7 @@ public class RunnerTests : GameTest
         Touch(bomb, pc);
         Assert.Single(bomb.shaker.impulses);
         H.Step(26);
-        Assert.True(near == null && far == null);
+        Assert.False(near.gameObject.activeSelf || far.gameObject.activeSelf);
         Assert.Equal(0.2f, Time.timeScale);
         H.Step(5);
         Assert.Equal(1, Time.timeScale);
