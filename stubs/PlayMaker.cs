@@ -11,15 +11,10 @@ public class PlayMakerFSM : MonoBehaviour
 
 namespace HutongGames.PlayMaker
 {
-    public class FsmEvent
-    {
-        public string Name;
-    }
+    public class FsmEvent { }
 }
 
 namespace HutongGames.PlayMaker.Actions
 {
-    public abstract class FsmStateAction
-    {
-    }
+    public abstract class FsmStateAction { }
 }

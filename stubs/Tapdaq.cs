@@ -8,10 +8,7 @@ namespace Tapdaq
 {
     public enum TDStatus { TRUE, FALSE, UNKNOWN }
 
-    public class TDAdError
-    {
-        public string Message;
-    }
+    public class TDAdError { }
 
     public class TDAdEvent
     {

@@ -577,7 +577,6 @@ namespace UnityEngine
         public static void SetMouseButton(int button, bool down) => Input.Set(Input.keys, "mouse" + button, down);
         public static void SetAxis(string axis, float value) => Input.axes[axis] = value;
         public static Vector3 MousePosition { get => Input.mousePosition; set => Input.mousePosition = value; }
-        public static int TouchCount { get => Input.touchCount; set => Input.touchCount = value; }
         public static string[] JoystickNames { get => Input.joysticks; set => Input.joysticks = value; }
 
         // Contacts, sent as the physics engine sends them: each side hears about the other.

@@ -57,7 +57,7 @@ namespace UnityEngine
                 if (m_BodyType == RigidbodyType2D.Dynamic)
                 {
                     foreach (var cf in GetComponents<ConstantForce2D>())
-                        if (cf.enabled) { force += cf.force + (Vector2)transform.TransformDirection(cf.relativeForce); torque += cf.torque; }
+                        if (cf.enabled) force += cf.force;
                     velocity += (Physics2D.gravity * m_GravityScale + force / m_Mass) * dt + impulse / m_Mass;
                     velocity *= 1f / (1f + m_LinearDrag * dt);
                     angularVelocity += (torque * dt + angularImpulse) / inertia * Mathf.Rad2Deg;
@@ -98,11 +98,8 @@ namespace UnityEngine
 
     public class ConstantForce2D : Behaviour
     {
-        [SerializeField] Vector2 m_Force, m_RelativeForce;
-        [SerializeField] float m_Torque;
+        [SerializeField] Vector2 m_Force;
         public Vector2 force { get => m_Force; set => m_Force = value; }
-        public Vector2 relativeForce { get => m_RelativeForce; set => m_RelativeForce = value; }
-        public float torque { get => m_Torque; set => m_Torque = value; }
     }
 
     public class Collider2D : Behaviour
@@ -189,12 +186,7 @@ namespace UnityEngine
         public bool maxDistanceOnly { get => m_MaxDistanceOnly; set => m_MaxDistanceOnly = value; }
     }
 
-    public class SpringJoint2D : Joint2D
-    {
-        [SerializeField] float m_Distance = 1, m_Frequency = 1;
-        public float distance { get => m_Distance; set => m_Distance = value; }
-        public float frequency { get => m_Frequency; set => m_Frequency = value; }
-    }
+    public class SpringJoint2D : Joint2D { }
 
     public struct ContactFilter2D
     {

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         [SerializeField] float m_OrthographicSize = 5;
         [SerializeField] Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
-        public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
         public float aspect => (float)Screen.width / Screen.height;
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));

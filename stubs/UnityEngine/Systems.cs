@@ -26,7 +26,6 @@ namespace UnityEngine
         public static float fixedTime => (float)fixedNow;
         public static float deltaTime => inFixed ? fixedDeltaTime : delta;
         public static float unscaledTime => (float)unscaledNow;
-        public static float unscaledDeltaTime => unscaledDelta;
         public static float realtimeSinceStartup => (float)unscaledNow;
 
         internal static void Reset()
@@ -99,15 +98,12 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => Now(keys, key.ToString());
         public static bool GetKeyDown(KeyCode key) => GetKey(key) && !prevKeys.Contains(key.ToString());
-        public static bool GetKeyUp(KeyCode key) => !GetKey(key) && prevKeys.Contains(key.ToString());
         public static bool GetButton(string name) => Now(buttons, name);
         public static bool GetButtonDown(string name) => GetButton(name) && !prevButtons.Contains(name);
         public static bool GetButtonUp(string name) => !GetButton(name) && prevButtons.Contains(name);
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0;
-        public static float GetAxisRaw(string name) => GetAxis(name);
         public static bool GetMouseButton(int button) => Now(keys, "mouse" + button);
         public static bool GetMouseButtonDown(int button) => GetMouseButton(button) && !prevKeys.Contains("mouse" + button);
-        public static bool GetMouseButtonUp(int button) => !GetMouseButton(button) && prevKeys.Contains("mouse" + button);
         public static string[] GetJoystickNames() => (string[])joysticks.Clone();
     }
 
@@ -134,7 +130,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0) => Get(key, 'f') is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
         public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteKey(string key) { values.Remove(key); Save(); }
         public static void DeleteAll() { values.Clear(); Save(); }
     }
 
@@ -143,7 +138,6 @@ namespace UnityEngine
     public static class Application
     {
         public static string persistentDataPath { get; private set; }
-        public static string dataPath => AppContext.BaseDirectory;
         // The host chooses the platform the game runs on, and whether it runs in the editor.
         public static RuntimePlatform platform { get; set; }
         public static bool isEditor { get; set; }
@@ -163,7 +157,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => EngineHost.Log.Add("Log: " + message);
         public static void Log(object message, Object context) => Log(message);
-        public static void LogWarning(object message) => EngineHost.Log.Add("Warning: " + message);
         public static void LogError(object message) => EngineHost.Log.Add("Error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => EngineHost.Log.Add("Exception: " + e);
@@ -274,7 +267,6 @@ namespace UnityEngine.SceneManagement
         public string name => SceneManager.Data(handle)?.name;
         public int buildIndex => SceneManager.Data(handle)?.buildIndex ?? -1;
         public bool isLoaded => SceneManager.IsLoaded(handle);
-        public bool IsValid() => SceneManager.Data(handle) != null;
         public GameObject[] GetRootGameObjects()
         {
             int h = handle;
@@ -319,7 +311,6 @@ namespace UnityEngine.SceneManagement
         internal static int NewObjectScene => loadingHandle != 0 ? loadingHandle : activeHandle;
         internal static void AddBuildScene(string name, Action build) => buildScenes.Add((name, build));
 
-        public static int sceneCount => scenes.Count(s => s.loaded && s.handle != DontDestroyOnLoadHandle);
         public static Scene GetActiveScene() => new Scene(activeHandle);
         public static Scene GetSceneByName(string name) => new Scene(scenes.FirstOrDefault(s => s.loaded && s.name == name && s.handle != DontDestroyOnLoadHandle)?.handle ?? 0);
         public static bool SetActiveScene(Scene scene)
