@@ -33,17 +33,20 @@ public class Killable : MonoBehaviour
         hp = 0;
 
         var mind = GetComponentInParent<MonsterMind>();
-        if (mind != null && mind.body != gameObject)
-            Destroy(gameObject);
-        else if (mind != null)
+        if (mind == null)
+            return;
+        if (mind.body != gameObject)
         {
-            // The monster's object stays, switched off, for the quest conditions that hold it
-            // (DeathCondition waits for its Killables to be destroyed while it still exists).
-            var monster = mind.transform.root.gameObject;
-            foreach (var killable in monster.GetComponentsInChildren<Killable>(true))
-                Destroy(killable);
-            monster.SetActive(false);
+            Destroy(gameObject);
+            return;
         }
+
+        // The monster's object stays, switched off, for the quest conditions that hold it
+        // (DeathCondition waits for its Killables to be destroyed while it still exists).
+        var monster = mind.transform.root.gameObject;
+        foreach (var killable in monster.GetComponentsInChildren<Killable>(true))
+            Destroy(killable);
+        monster.SetActive(false);
     }
 
     public void RestoreToMaxHP()

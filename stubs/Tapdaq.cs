@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Tapdaq
 {
-    public enum TDStatus { TRUE, FALSE, UNKNOWN }
+    public enum TDStatus { TRUE, FALSE }
 
     public class TDAdError { }
 
@@ -40,10 +40,6 @@ namespace Tapdaq
         static bool videoReady, rewardedReady;
         // The host's choices for the stand-in: whether a shown rewarded video earns its reward.
         public static bool RewardValid = true;
-        public static TDStatus UserSubjectToGDPR { get; private set; } = TDStatus.UNKNOWN;
-        public static bool ConsentGiven { get; private set; }
-        public static bool IsAgeRestrictedUser { get; private set; }
-        public static bool Paused { get; private set; }
 
         static AdManager() { EngineHost.resetHooks.Add(() => { videoReady = rewardedReady = false; RewardValid = true; }); }
 
@@ -72,10 +68,11 @@ namespace Tapdaq
             });
         }
 
-        public static void SetUserSubjectToGDPR(TDStatus status) => UserSubjectToGDPR = status;
-        public static void SetConsentGiven(bool consent) => ConsentGiven = consent;
-        public static void SetIsAgeRestrictedUser(bool restricted) => IsAgeRestrictedUser = restricted;
-        public static void OnApplicationPause(bool paused) => Paused = paused;
+        // Consent and pause settings change nothing in the stand-in: it serves no real ads.
+        public static void SetUserSubjectToGDPR(TDStatus status) { }
+        public static void SetConsentGiven(bool consent) { }
+        public static void SetIsAgeRestrictedUser(bool restricted) { }
+        public static void OnApplicationPause(bool paused) { }
 
         static void Later(Action a) => EngineHost.RunNextFrame(a);
     }
