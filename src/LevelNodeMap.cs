@@ -31,8 +31,10 @@ public class LevelNodeMap : MonoBehaviour
             bool visible = !hideNodes || shown.Contains(i);
             foreach (var graphic in levelNodes[i].node.GetComponents<Graphic>())
                 graphic.enabled = visible;
-            foreach (var line in levelNodes[i].node.lines)
-                line.enabled = visible;
+            var node = levelNodes[i].node;
+            // A line is drawn to the connected node of the same index and shows only when both of its ends do.
+            for (int k = 0; k < node.lines.Count; k++)
+                node.lines[k].enabled = visible && (!hideNodes || shown.Contains(levelNodes.FindIndex(l => l.node == node.connectedNodes[k])));
         }
     }
 }

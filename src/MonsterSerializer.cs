@@ -3,12 +3,15 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// A monster design as plain text: "x y|part,rotation;...|socket,child,parent;...".
+/// A monster design as plain text: "x y|part,rotation;...|socket,child,parent;...", or "" for a
+/// design with no parts, which the callers read as no monster.
 /// </summary>
 public static class MonsterSerializer
 {
     public static string MonsterToString(MonsterStruct monster)
     {
+        if (monster.parts.Length == 0)
+            return "";
         string spawnPos = monster.spawnPos.x.ToString("R", CultureInfo.InvariantCulture) + " " +
                           monster.spawnPos.y.ToString("R", CultureInfo.InvariantCulture);
         string parts = string.Join(";", monster.parts.Select(p => p.partNumber + "," + p.rotation));

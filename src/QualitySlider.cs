@@ -33,7 +33,7 @@ public class QualitySlider : MonoBehaviour
         _slider.value = QualitySettings.GetQualityLevel();
         _text.text = QualitySettings.names[QualitySettings.GetQualityLevel()];
 
-        PlayerPrefs.GetInt("usePostEffects", 1);
+        Camera.main.GetComponent<PostProcessingBehaviour>().enabled = PlayerPrefs.GetInt("usePostEffects", 1) != 0;
         
     }
 

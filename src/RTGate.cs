@@ -99,6 +99,7 @@ public class RTGate : RecursiveTreeNode
         //create connection
         foreach (RTNode node in closestNodes)
         {
+            if (node == null) continue;
             // Links always point left to right. A back node points at the gate and is recorded in
             // nodesConnectedToMe. A front node is pointed at by the gate.
             if (!linkToFront)

@@ -57,6 +57,10 @@ public class SetLootAtStart : MonoBehaviour
         if (pickNextInLine)
         {
             lootIndex = PlayerPrefs.GetInt("lootIndex", 0);
+            if (lootIndex >= lootOBjects.Count)
+            {
+                lootIndex = 0;
+            }
         }
        
         thisLoot = GetComponent<Loot>();

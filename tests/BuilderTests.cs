@@ -173,8 +173,12 @@ public class BuilderTests : GameTest
         Scene(60);
         var slot = Slot(2);
         s.buyButton.closeBuilderOnBuy.buildWindowToggler = slot.buildWindowToggler;
-        slot.buildWindowToggler.isOn = true;
         s.manager.SetActiveMonsterSlot(2);
+        // With nothing built, a buy saves no monster: the coins stay and the slot stays empty.
+        s.buyButton.BuyIfPossible();
+        EngineHost.Step();
+        Assert.Equal(("$60", "+"), (s.user.txt.text, slot.monsterLabel.text));
+        slot.buildWindowToggler.isOn = true;
         int bought = 0;
         BuilderBuyButton.OnBuyMonster += () => bought++;
         Monster(2, 1);

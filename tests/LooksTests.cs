@@ -91,15 +91,23 @@ public class LooksTests : GameTest
     [Fact]
     public void QualitySliderSavesAndDropsPostEffectsAtZero()
     {
+        QualitySlider Launch(out PostProcessingBehaviour effects)
+        {
+            effects = MainCamera().gameObject.AddComponent<PostProcessingBehaviour>();
+            var slider = Make<QualitySlider>();
+            slider._slider = Make<Slider>(); slider._text = Make<Text>();
+            slider._slider.onValueChanged.AddListener(slider.ValueChanged);
+            Step();
+            return slider;
+        }
         PlayerPrefs.SetInt("qualitylevel", 2);
-        var post = MainCamera().gameObject.AddComponent<PostProcessingBehaviour>();
-        var q = Make<QualitySlider>();
-        q._slider = Make<Slider>(); q._text = Make<Text>();
-        q._slider.onValueChanged.AddListener(q.ValueChanged);
-        Step();
-        Assert.Equal((2, 2f, 5f, "Medium"), (QualitySettings.GetQualityLevel(), q._slider.value, q._slider.maxValue, q._text.text));
+        var q = Launch(out var post);
+        Assert.Equal((2, 2f, 5f, "Medium", true), (QualitySettings.GetQualityLevel(), q._slider.value, q._slider.maxValue, q._text.text, post.enabled));
         q._slider.value = 0;
         Assert.Equal((0, false, "Very Low"), (PlayerPrefs.GetInt("qualitylevel"), post.enabled, q._text.text));
+        Reset(DataFolder, typeof(BuilderManager).Assembly);
+        q = Launch(out post);
+        Assert.Equal((0, false), (QualitySettings.GetQualityLevel(), post.enabled));
         q._slider.value = 3;
         Assert.Equal((3, true), (QualitySettings.GetQualityLevel(), post.enabled));
     }

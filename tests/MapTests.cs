@@ -92,12 +92,13 @@ public class MapTests : GameTest
     void AssertShown(params int[] walked)
     {
         var last = map.levelNodes[walked[walked.Length - 1]].node;
-        for (int i = 0; i < map.levelNodes.Count; i++)
+        bool Shown(RecursiveTreeNode n) => walked.Any(i => map.levelNodes[i].node == n) || last.connectedNodes.Contains(n);
+        foreach (var node in map.levelNodes.Select(l => l.node))
         {
-            var node = map.levelNodes[i].node;
-            bool shown = walked.Contains(i) || last.connectedNodes.Contains(node);
-            Assert.Equal(shown, node.GetComponent<Image>().enabled);
-            Assert.All(node.lines, line => Assert.Equal(shown, line.enabled));
+            Assert.Equal(Shown(node), node.GetComponent<Image>().enabled);
+            // A line shows only when both of its ends do.
+            for (int k = 0; k < node.lines.Count; k++)
+                Assert.Equal(Shown(node) && Shown(node.connectedNodes[k]), node.lines[k].enabled);
         }
     }
 
@@ -146,6 +147,15 @@ public class MapTests : GameTest
         Assert.Equal(Tree(), map.levelNodes.Select(l => l.node));
         Assert.False(master.generating);
         Assert.True(saver.safeToSave);
+
+        // With the cap reached in the first chunk, the later gates link only to the nodes they have.
+        settings.maxAllowedIterations = 1;
+        Generate();
+        Press(KeyCode.E);
+        Assert.Empty(gates[1].nodeChunk.Concat(gates[1].connectedNodes).Concat(gates[2].nodesConnectedToMe));
+        Assert.NotEmpty(gates[0].lines);
+        Assert.Equal(Tree(), map.levelNodes.Select(l => l.node));
+        Assert.False(master.generating);
     }
 
     // A lone gate ends one below recursiveIterations, and its first children fan out around it; the cap

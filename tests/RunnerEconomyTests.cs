@@ -257,6 +257,8 @@ public class RunnerEconomyTests : GameTest
         var templates = new[] { MakeLoot(Prefab("Bolt")), MakeLoot(Prefab("Fire")) };
         var sprite = templates[1].GetComponent<SpriteRenderer>().sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
         var loots = new Loot[3];
+        // A saved index past the end of a shorter list starts again at the first entry.
+        PlayerPrefs.SetInt("lootIndex", 2);
         Build(() =>
         {
             for (int i = 0; i < loots.Length; i++)
@@ -269,6 +271,7 @@ public class RunnerEconomyTests : GameTest
         });
         Step();
         Assert.Equal(new[] { "Bolt", "Fire", "Bolt" }, loots.Select(l => l.itemName));
+        Assert.Equal(1, PlayerPrefs.GetInt("lootIndex"));
         Assert.Equal((templates[1].spell, sprite, sprite), (loots[1].spell, loots[1].icon, loots[1].GetComponent<SpriteRenderer>().sprite));
     }
 
