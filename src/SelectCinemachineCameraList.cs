@@ -14,7 +14,7 @@ public class SelectCinemachineCameraList : MonoBehaviour
     public String RightMapping = "";
     void Start()
     {
-        
+        vCameras.AddRange(GetComponentsInChildren<ICinemachineCamera>());
     }
 
     // Update is called once per frame

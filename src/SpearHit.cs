@@ -77,10 +77,10 @@ public class SpearHit : MonoBehaviour
         if (clamped > 1)
         {
             // Skips this spear's own body and kinematic bodies, which AddForce would not move.
-            if (collision.otherRigidbody != null && collision.otherRigidbody.gameObject != this.gameObject && !collision.otherRigidbody.isKinematic)
+            if (collision.rigidbody != null && collision.rigidbody.gameObject != this.gameObject && !collision.rigidbody.isKinematic)
             {
                 // Pushes opposite the relative velocity, with the clamped impulse as magnitude.
-                collision.otherRigidbody.AddForce(-collision.contacts[0].relativeVelocity.normalized * clamped, ForceMode2D.Impulse);
+                collision.rigidbody.AddForce(-collision.contacts[0].relativeVelocity.normalized * clamped, ForceMode2D.Impulse);
             }
         }
     }

@@ -27,6 +27,10 @@ public class TapToPlace : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDr
 
     void    Start ()
     {
+        CreateDoubleTapGesture();
+        CreateTapGesture();
+        CreatePanGesture();
+        CreateScaleGesture();
     }
 
     private void OnDestroy()

@@ -42,7 +42,7 @@ public class SmallBehaviourTests : GameTest
         var list = Make<SelectCinemachineCameraList>();
         list.LeftMapping = "Left"; list.RightMapping = "Right";
         var cams = Enumerable.Range(0, 3).Select(_ => Make<CinemachineVirtualCamera>()).ToArray();
-        list.vCameras.AddRange(cams);
+        foreach (var cam in cams) cam.transform.SetParent(list.transform);
         string Priorities() => string.Join(" ", cams.Select(c => c.Priority));
         Step();
         Assert.Equal("11 10 10", Priorities());
@@ -76,7 +76,8 @@ public class SmallBehaviourTests : GameTest
         var tip = Make<BoxCollider2D>();
         var hit = tip.gameObject.AddComponent<SpearHit>();
         tip.gameObject.AddComponent<SpearTowardsMouse>();
-        tip.gameObject.AddComponent<Rigidbody2D>().gravityScale = 0;
+        var spear = tip.gameObject.AddComponent<Rigidbody2D>();
+        spear.gravityScale = 0;
         var joint = tip.gameObject.AddComponent<SpringJoint2D>();
         joint.anchor = Vector2.right; joint.connectedBody = Make<Rigidbody2D>();
         MousePosition = Camera.main.WorldToScreenPoint(new Vector3(0, 4, 0));
@@ -90,10 +91,15 @@ public class SmallBehaviourTests : GameTest
         var wall = Make<BoxCollider2D>();
         var brick = wall.gameObject.AddComponent<Rigidbody2D>();
         brick.gravityScale = 0; brick.mass = 2;
+        var shaft = new GameObject("Shaft").AddComponent<BoxCollider2D>();
+        shaft.transform.SetParent(tip.transform);
+        var speed = spear.velocity;
+        // A glancing hit and a hit on the spear's own body push nothing; a fast hit pushes the body it hit.
         CollisionEnter(tip, wall, new Vector2(0.5f, 0));
+        CollisionEnter(tip, shaft, new Vector2(2, 0));
         CollisionEnter(tip, wall, new Vector2(2, 0));
         Step();
-        Assert.Equal(-20, brick.velocity.x, 3);
+        Assert.Equal((-20f, speed), (brick.velocity.x, spear.velocity));
     }
 
     [Fact]
@@ -157,9 +163,19 @@ public class SmallBehaviourTests : GameTest
         Make<EventSystem>();
         var place = Make<BoxCollider2D>().gameObject.AddComponent<TapToPlace>();
         place.lookAtTarget = new GameObject("LookAt");
+        place.ccamera = Make<CinemachineVirtualCamera>();
         SetMouseButton(0, true); MousePosition = new Vector3(400, 300); Step();
         MousePosition = new Vector3(460, 330); Step();
         Assert.Equal("(-1.00, -0.50, 0.00)", place.lookAtTarget.transform.position.ToString());
+        // Started gestures: a pinch zooms the lens, a pan moves the look-at target against the finger.
+        var gestures = DigitalRubyShared.FingersScript.Instance.Gestures;
+        var scale = gestures.OfType<DigitalRubyShared.ScaleGestureRecognizer>().Single();
+        scale.ScaleMultiplier = 1.2f;
+        scale.SetState(DigitalRubyShared.GestureRecognizerState.Executing);
+        var pan = gestures.OfType<DigitalRubyShared.PanGestureRecognizer>().Single();
+        pan.DeltaX = 50; pan.DeltaY = -25;
+        pan.SetState(DigitalRubyShared.GestureRecognizerState.Executing);
+        Assert.Equal(("9.09", "(-3.00, 0.50, 0.00)"), (place.ccamera.m_Lens.OrthographicSize.ToString("0.00"), place.lookAtTarget.transform.position.ToString()));
     }
 
     [Fact]

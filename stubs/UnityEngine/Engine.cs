@@ -585,8 +585,8 @@ namespace UnityEngine
         public static void TriggerExit(Collider2D a, Collider2D b) => Both(a, b, "OnTriggerExit2D");
         public static void CollisionEnter(Collider2D a, Collider2D b, Vector2 relativeVelocity)
         {
-            Engine.SendToObject(a.gameObject, "OnCollisionEnter2D", new Collision2D(b, relativeVelocity));
-            Engine.SendToObject(b.gameObject, "OnCollisionEnter2D", new Collision2D(a, -relativeVelocity));
+            Engine.SendToObject(a.gameObject, "OnCollisionEnter2D", new Collision2D(b, a, relativeVelocity));
+            Engine.SendToObject(b.gameObject, "OnCollisionEnter2D", new Collision2D(a, b, -relativeVelocity));
         }
 
         static void Both(Collider2D a, Collider2D b, string message)

@@ -215,15 +215,18 @@ namespace UnityEngine
     // What a contact tells the object that receives it about the other side.
     public class Collision2D
     {
-        internal Collision2D(Collider2D other, Vector2 relativeVelocity)
+        // other is the incoming collider, own the receiver's.
+        internal Collision2D(Collider2D other, Collider2D own, Vector2 relativeVelocity)
         {
             collider = other;
+            this.own = own;
             this.relativeVelocity = relativeVelocity;
             contacts = new[] { new ContactPoint2D { point = other.bounds.center, relativeVelocity = relativeVelocity, collider = other } };
         }
+        readonly Collider2D own;
         public Collider2D collider { get; }
         public Rigidbody2D rigidbody => collider.attachedRigidbody;
-        public Rigidbody2D otherRigidbody => collider.attachedRigidbody;
+        public Rigidbody2D otherRigidbody => own.attachedRigidbody;
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
         public Vector2 relativeVelocity { get; }
