@@ -104,13 +104,16 @@ public class BuilderManager : MonoBehaviour {
         return new Vector2(float.Parse(split[0]), float.Parse(split[1]));
     }
 
-    public BuilderSocket GetClosestEmptySocket(Vector2 fromPosition)
+    public BuilderSocket GetClosestEmptySocket(Vector2 fromPosition, BuilderPart dragged)
     {
 
         BuilderSocket closest = null;
         float closestDistance = snapRange;
         foreach (var part in placedParts)
         {
+            // Sockets of the dragged part and of the parts below it are skipped, so the socket
+            // graph never gets a loop.
+            if (dragged.HoldsPart(part)) continue;
             int i = 0;
             foreach (var emptySocket in part.EmptySockets)
             {
@@ -214,9 +217,9 @@ public class BuilderManager : MonoBehaviour {
     {
         if (persistentSave)
         {
-            // Templates are stored under the hash mod 10000, so two different designs with the
-            // same value share one template file.
-            string hash = (BuilderManager.CalculateHash(monsterString) % 10000).ToString();
+            // Templates are stored under the design's full hash, so slots with the same design share
+            // one template file.
+            string hash = BuilderManager.CalculateHash(monsterString).ToString();
             SaveData.SetString(SaveData.Key.MonsterSlot, hash, monsterSlot.ToString(), false, false);
             SaveData.SetStringFile(SaveData.Key.MonsterTemplate, monsterString, hash, false, false);
         }

@@ -163,7 +163,7 @@ public class BuilderPart : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
     {
         if (snapper == null) { return null; }
 
-        return BuilderManager.instance.GetClosestEmptySocket(snapper.position);
+        return BuilderManager.instance.GetClosestEmptySocket(snapper.position, this);
     }
 
     Vector2 rotationPivotWorld()
@@ -220,6 +220,19 @@ public class BuilderPart : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// True for this part and every part attached below it.
+    /// </summary>
+    public bool HoldsPart(BuilderPart part)
+    {
+        if (part == this) { return true; }
+        foreach (var socket in sockets)
+        {
+            if (socket != null && socket.connectedPart != null && socket.connectedPart.HoldsPart(part)) { return true; }
+        }
+        return false;
     }
 
     /// <summary>

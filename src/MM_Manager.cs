@@ -67,7 +67,9 @@ public class MM_Manager : MonoBehaviour {
             SceneManager.LoadSceneAsync(loadScene, LoadSceneMode.Additive);
         else
         {
-            transitionPlaymaker.SendEvent("TransitionDone");
+            // Sent here only when RemoveScene has nothing to unload; otherwise the unload sends it.
+            if (removeScene == loadScene || removeScene == "")
+                transitionPlaymaker.SendEvent("TransitionDone");
             loaded = true;
         }
 

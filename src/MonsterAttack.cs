@@ -127,16 +127,19 @@ public class MonsterAttack : MonoBehaviour {
     protected virtual void Attack()
     {
         // Show attack feedback
-        attackFeedbackInstance = Instantiate(attackFeedbackPrefab, transform.position, Quaternion.identity);
-        var follow = attackFeedbackInstance.AddComponent<FollowParent>();
-        follow.parentTransform = transform;
-        follow.offset_initial = Vector3.zero;
-
-        var particles = attackFeedbackInstance.GetComponent<ParticleSystem>();
-        if (particles != null)
+        if (attackFeedbackPrefab)
         {
-            var shape = particles.shape;
-            shape.radius = feedbackRadius;
+            attackFeedbackInstance = Instantiate(attackFeedbackPrefab, transform.position, Quaternion.identity);
+            var follow = attackFeedbackInstance.AddComponent<FollowParent>();
+            follow.parentTransform = transform;
+            follow.offset_initial = Vector3.zero;
+
+            var particles = attackFeedbackInstance.GetComponent<ParticleSystem>();
+            if (particles != null)
+            {
+                var shape = particles.shape;
+                shape.radius = feedbackRadius;
+            }
         }
 
         // Only the newest instance is tracked, so another attack within attackFeedbackDuration

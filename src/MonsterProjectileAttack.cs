@@ -31,7 +31,7 @@ public class MonsterProjectileAttack : MonsterAttack
         // The projectile takes the monster's layer, so layer collision rules decide which side it
         // hits.
         newProjectile.layer = GetComponentInParent<MonsterMind>().gameObject.layer;
-        newProjectile.GetComponent<Rigidbody2D>().AddForce(-transform.right * forceStrength, ForceMode2D.Force);
+        newProjectile.GetComponent<Rigidbody2D>().AddForce(-transform.right * forceStrength, ForceMode2D.Impulse);
         // Pushes the limb in the opposite direction to the projectile as recoil, as an impulse of
         // the same size.
         GetComponent<Rigidbody2D>().AddForce(-transform.right * -forceStrength, ForceMode2D.Impulse);

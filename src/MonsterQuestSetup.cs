@@ -33,6 +33,12 @@ public class MonsterQuestSetup : MonoBehaviour
         StartQuest();
     }
 
+    private void OnDestroy()
+    {
+        // A setup gone before any purchase leaves the static event too.
+        BuilderBuyButton.OnBuyMonster -= HandleOnBuyMonster;
+    }
+
     public void StartQuest()
     {
         var slot = MM_Manager.instance.GetActiveMonsterSlot();

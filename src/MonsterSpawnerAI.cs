@@ -45,9 +45,8 @@ public class MonsterSpawnerAI : MonoBehaviour
 
     private void Start()
     {
-        // Static event subscription that is never removed; the lambda keeps this object
-        // referenced.
-        MonsterSpawnerButton.OnPlayerSpawnMonster += () => playerHasSpawnedSomething = true;
+        // Static event subscription, removed again in OnDestroy.
+        MonsterSpawnerButton.OnPlayerSpawnMonster += HandleOnPlayerSpawnMonster;
 
         if (monsterTeam)
             foreach (var monsterString in monsterTeam.monsterStrings)
@@ -57,6 +56,16 @@ public class MonsterSpawnerAI : MonoBehaviour
 
 
         pickNextMonster();
+    }
+
+    private void HandleOnPlayerSpawnMonster()
+    {
+        playerHasSpawnedSomething = true;
+    }
+
+    private void OnDestroy()
+    {
+        MonsterSpawnerButton.OnPlayerSpawnMonster -= HandleOnPlayerSpawnMonster;
     }
 
     private void addSpawner(string gameObjectName, string monsterString)

@@ -67,7 +67,11 @@ public class PunchAttack : MonsterAttack {
 
         Vector2 upPosition = puncher.position - limbRoot.position;
         Vector2 targetToPunch = targetPosition - puncher.position;
-        
+        if (Vector2.Angle(upPosition, targetToPunch) > maxAngleToAttack)
+            return false;
+        if (puncher.velocity.magnitude > maxSpeedToAttack)
+            return false;
+
         return true;
     }
 
@@ -123,8 +127,8 @@ public class PunchAttack : MonsterAttack {
             else
             {
                 // Spreads the impulse over impulseDuration; with 210, a 0.02 step and 0.09, each
-                // step gives about 46.7 until remainingImpulse runs out.
-                float timeRatio = impulseStrength * Time.fixedDeltaTime / impulseDuration;
+                // step gives about 46.7 times the average mass until remainingImpulse runs out.
+                float timeRatio = impulseStrength * (puncher.mass + limbRoot.mass) / 2 * Time.fixedDeltaTime / impulseDuration;
                 thisImpulse = Mathf.Min(remainingImpulse, timeRatio);
             }
 
@@ -135,9 +139,8 @@ public class PunchAttack : MonsterAttack {
             dir.Normalize();
 
             puncher.AddForce(dir * thisImpulse, ForceMode2D.Impulse);
-            // This is a plain force, not an impulse, so rootBackwardsFactor 1 gives less push than
-            // the punch itself.
-            limbRoot.AddForce(-dir * thisImpulse * rootBackwardsFactor);
+            // An impulse like the punch, so rootBackwardsFactor 1 pushes back as hard as it.
+            limbRoot.AddForce(-dir * thisImpulse * rootBackwardsFactor, ForceMode2D.Impulse);
             remainingImpulse -= thisImpulse;
         }
 

@@ -105,6 +105,14 @@ public class BuilderTests : GameTest
         Assert.True(a.Empty && b.Empty);
         Stats(30, 100, 0);
         Release();
+
+        // Its own socket is the closest free one, yet the part stays where it is dropped.
+        var own = new GameObject("Socket").AddComponent<BuilderSocket>();
+        own.transform.SetParent(arms[2].transform, false);
+        own.transform.localPosition = new Vector3(0.5f, 0);
+        arms[2].sockets = new[] { own };
+        Drag(arms[2].transform.position, arms[2].transform.position + Vector3.right * 3);
+        Assert.True(own.Empty && (Vector2)arms[2].snapper.position == drop + Vector2.right * 3);
     }
 
     [Fact]

@@ -77,6 +77,26 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void PunchHoldsForATargetOffItsAngleOrAFastFist()
+    {
+        var punch = Monster<PunchAttack>();
+        punch.puncher = punch.GetComponent<Rigidbody2D>();
+        punch.damageTrigger = punch.gameObject.AddComponent<BoxCollider2D>();
+        (punch.limbRoot = new GameObject("Root").AddComponent<Rigidbody2D>()).gravityScale = 0;
+        punch.limbRoot.transform.position = new Vector3(-1, 0, 0);
+        Target(-2);
+        Step(3);
+        Assert.False(punch.isCharging);
+        Target(1.5f);
+        punch.puncher.velocity = new Vector2(0, 5);
+        Step();
+        Assert.False(punch.isCharging);
+        punch.puncher.velocity = Vector2.zero;
+        Step();
+        Assert.True(punch.isCharging);
+    }
+
+    [Fact]
     public void GrabHoldsThePlayerUntilGrabDurationOrReleaseRange()
     {
         PlatformerCharacter2D player = null;
@@ -129,7 +149,7 @@ public class CombatTests : GameTest
         Step(6);
         var fired = GameObject.Find("Projectile(Clone)");
         Assert.Equal(9, fired.layer);
-        Assert.True(fired.GetComponent<Rigidbody2D>().velocity == new Vector2(-2, 0));
+        Assert.True(fired.GetComponent<Rigidbody2D>().velocity == new Vector2(-100, 0));
         Assert.True(attack.GetComponent<Rigidbody2D>().velocity == new Vector2(100, 0));
     }
 }

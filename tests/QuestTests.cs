@@ -47,6 +47,11 @@ public class QuestTests : GameTest
         MonsterQuestSetup setup = null;
         var scene = Builder(s => { setup = s; s.waitForMonsterBuilder = true; }, false);
         Assert.Null(setup.monsterObject);
+        var gone = Make<MonsterQuestSetup>();
+        gone.waitForMonsterBuilder = true;
+        Step();
+        Object.Destroy(gone.gameObject);
+        Step();
 
         scene.buyButton.BuyIfPossible();
         scene.buyButton.BuyIfPossible();
@@ -158,6 +163,10 @@ public class QuestTests : GameTest
         Assert.Equal(3, events.Count);
         Assert.False(SceneManager.GetSceneByName("A").isLoaded);
         Assert.Equal(("B", "B"), (manager.GetLastLoadedScene().name, SceneManager.GetActiveScene().name));
+        manager.SetNextScene("");
+        manager.LoadAndRemove();
+        Step(3);
+        Assert.Equal(4, events.Count);
         Assert.Equal((3, -1), (MM_Manager.layermask_to_layer(0b1000), MM_Manager.layermask_to_layer(0)));
     }
 }
