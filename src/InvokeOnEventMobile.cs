@@ -16,14 +16,18 @@ public class InvokeOnEventMobile : MonoBehaviour
 
     public bool isReady;
 
+    // Set for the whole first launch, so every prompt still sees it after the saved key is cleared.
+    private static bool firstLaunch;
+
     private void Start()
     {
         bool actuallyFirstTime = false;
-        // This shared key is cleared by the first instance that runs Start, so later instances in
-        // the same launch see it as not first time.
-        if (PlayerPrefs.GetString("First Time", "true") == "true")
+        // This shared key is cleared by the first instance that runs Start; the others in the same
+        // launch read firstLaunch.
+        if (firstLaunch || PlayerPrefs.GetString("First Time", "true") == "true")
         {
             actuallyFirstTime = true;
+            firstLaunch = true;
             PlayerPrefs.SetString("First Time", "false");
         }
 

@@ -72,6 +72,12 @@ public class PlatformerControls : MonoBehaviour
         // steps is not lost.
         if (!m_Jump && CrossPlatformInputManager.GetButtonDown("Jump"))
             Jump();
+
+        // Button-down holds for one frame, so it is read here and not in FixedUpdate.
+        if (Input.GetButtonDown("Cancel"))
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        }
         
         // Factoring out distance from indicator
         if (aimIndicator != null) {
@@ -194,11 +200,6 @@ public class PlatformerControls : MonoBehaviour
 
         // The bool is to see if the character is rolling
         m_Character.Move(move, m_rolling, m_Jump);
-
-        if (Input.GetButtonDown("Cancel"))
-        {
-            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-        }
 
         //reset the Casting and Jump flags
         m_Casting = false;

@@ -183,7 +183,7 @@ public class RunnerEconomyTests : GameTest
             controls.canShoot = controls.canTeleport = false;
             controls.GetComponent<SpellCollection>().spells[0] = new Spell { cooldownReduction = 50 };
             helper = Make<EnableRunnerAbilities>().GetComponent<UnlockHelper>();
-            prompts = new[] { Prompt(p => p.OnJump = p.requireFirstTimeStarted = true), Prompt(p => p.OnTeleport = true),
+            prompts = new[] { Prompt(p => p.OnJump = p.requireFirstTimeStarted = true), Prompt(p => p.OnTeleport = p.requireFirstTimeStarted = true),
                               Prompt(p => p.OnShoot1 = true), Prompt(p => p.doubleJump = true) };
         });
         Step();
