@@ -87,11 +87,10 @@ public class RecursiveTreeNode : MonoBehaviour
                 node.gameObject.name = _outputNodes[index].name;
                 var childRectTransform = node.GetComponent<RectTransform>().rect;
 
-                var thisY = transform.TransformPoint(transform.localPosition).y;
                 var additiveDistance = Random.Range(randomDistance.x, randomDistance.y);
-                // Each child is first pushed straight up by a random distance, then swung around
-                // this node.
-                node.transform.localPosition = new Vector3(0, thisY + additiveDistance, 0);
+                // Each child is first pushed straight up from this node by a random distance, then
+                // swung around it.
+                node.transform.localPosition = new Vector3(0, additiveDistance, 0);
 
                 node.transform.RotateAround(transform.position, Vector3.forward, currentAngle);
                 currentAngle += stepInDegrees;
@@ -111,10 +110,11 @@ public class RecursiveTreeNode : MonoBehaviour
                 node.positionInCanvas = position;
 
                 nodeChunk.Add(node);
+                // Counted before the child's branch starts, so its cap check sees this node.
+                settings.TotalIterations++;
                 // Not yielded, so sibling branches grow concurrently and are tracked only through
                 // runningCoroutines.
                 StartCoroutine(node.GenerateChunk(settings, nodeChunk, iterationLimit, newIteration));
-                settings.TotalIterations++;
             }
         }
         settings.runningCoroutines--;

@@ -158,11 +158,12 @@ public class MapTests : GameTest
         Assert.False(master.generating);
     }
 
-    // A lone gate ends one below recursiveIterations, and its first children fan out around it; the cap
+    // A lone gate ends one below recursiveIterations, and each child lands within its random distance
+    // of its parent, the first ones fanned out around the gate; the cap
     // ends any branch that starts once it is reached; gates share the budget in equal gaps, and the
     // children of pruned and merged nodes stay. Three children a node, and no canvas edge in the way.
     [Theory]
-    [InlineData(1, 4, 5, 0, 12)]
+    [InlineData(1, 4, 5, 0, 9)]
     [InlineData(3, 5, 1000, 102, 3 + 9 + 27 + 3 + 9)]
     public void ChunksFanOutWithinTheirShareOfIterationsAndTheCap(int gateCount, int iterations, int cap, float merge, int spawned)
     {
@@ -181,6 +182,7 @@ public class MapTests : GameTest
         Assert.Equal(gates.Sum(g => g.nodeChunk.Count), Object.FindObjectsOfType<RTNode>().Length);
         Assert.Equal(spawned >= cap, EngineHost.Log.Any(l => l.Contains("exceeded maximum allowed iterations(" + cap)));
         if (gateCount > 1) return;
+        Assert.All(gates[0].nodeChunk, n => Assert.InRange((n.transform.position - n.transform.parent.position).magnitude, 60, 120));
         var gate = gates[0].transform;
         var angles = Enumerable.Range(0, 3).Select(i => gate.GetChild(i).position - gate.position)
             .Select(d => { Assert.InRange(d.magnitude, 60, 120); return Mathf.Atan2(d.x, d.y) * Mathf.Rad2Deg; })
