@@ -40,16 +40,17 @@ public class PullToAnimationSkeleton : MonoBehaviour
         {
             // Lists are paired by child order, so both hierarchies must match; more physics
             // transforms than animated ones would go out of range.
-            GoToAnimation(1f, physicTranforms[i], animationTranforms[i], velocity[i]);
+            var v = velocity[i];
+            GoToAnimation(1f, physicTranforms[i], animationTranforms[i], ref v);
+            velocity[i] = v;
         }
     }
 
-    void GoToAnimation(float strength, Transform physicsChild, Transform animationChild, Vector2 velocity)
+    void GoToAnimation(float strength, Transform physicsChild, Transform animationChild, ref Vector2 velocity)
     {
         var parts = physicsChild.GetComponent<Rigidbody2D>();
         var delta = animationChild.position - physicsChild.position;
-        // The velocity is a copy passed by value, so the damping state is not carried between
-        // frames.
+        // The velocity is passed by reference, so the damping state carries over between frames.
         var updatedPosition = Vector2.SmoothDamp(physicsChild.position, animationChild.position, ref velocity, 0.07f, 1000, Time.deltaTime);
         physicsChild.position = updatedPosition;
         // The impulse uses the gap measured before the move, pushing the body toward the bone as

@@ -35,7 +35,8 @@ public class ScreenshotPauseKey : MonoBehaviour {
                 // Realtime wait, as scaled waits stall at timeScale 0; lets about 0.05 s of game
                 // time run.
                 yield return new WaitForSecondsRealtime(0.05f);
-                Time.timeScale = 0f;
+                // P may have unpaused during the wait, so the scale follows the current state.
+                updateTimeScale();
             }
             else
             {

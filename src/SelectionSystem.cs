@@ -35,6 +35,9 @@ public class SelectionSystem : MonoBehaviour
 
         if (buttons.Count == 0)
             return;
+        // Pruning the selected last button would leave the index past the end.
+        if (buttonIndex >= buttons.Count)
+            buttonIndex = buttons.Count - 1;
 
         // FOR VERTICAL MENU
         if ((coolDown + timeStamp) < Time.time)

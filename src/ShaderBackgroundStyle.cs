@@ -84,10 +84,10 @@ public class ShaderBackgroundStyle : MonoBehaviour
                 soundToFade.volume = Mathf.Lerp(0, 1, time * transitionSpeed);
             }
             sliderShader = Mathf.Lerp(1, 0, time * transitionSpeed);
-            // Lerp from 1 to 0 only equals 1 at time 0, so this fires on the first frame of the
-            // fade-out.
-            if (sliderShader == 1)
+            // Fires once, when the fade-out reaches 0.
+            if (sliderShader == 0)
             {
+                animateOff = false;
                 whenTransitionIsDone.Invoke();
             }
 
@@ -99,9 +99,10 @@ public class ShaderBackgroundStyle : MonoBehaviour
                 soundToFade.volume = Mathf.Lerp(1, 0, time * transitionSpeed);
             }
             sliderShader = Mathf.Lerp(0, 1, time * transitionSpeed);
-            // Fires every frame once the fade-in has reached 1, not only once.
+            // Fires once, when the fade-in reaches 1.
             if (sliderShader == 1)
             {
+                animateOn = false;
                 whenTransitionIsDone.Invoke();
             }
         }

@@ -83,9 +83,10 @@ public class ShaderImage : MonoBehaviour
                 soundToFade.volume = Mathf.Lerp(0, 1, time * transitionSpeed);
             }
             sliderShader = Mathf.Lerp(1, 0, time * transitionSpeed);
-            // This is true only at time 0, so the event fires at the start of the fade-out.
-            if (sliderShader == 1)
+            // Fires once, when the fade-out reaches 0.
+            if (sliderShader == 0)
             {
+                animateOff = false;
                 whenTransitionIsDone.Invoke();
             }
 
@@ -97,9 +98,10 @@ public class ShaderImage : MonoBehaviour
                 soundToFade.volume = Mathf.Lerp(1, 0, time * transitionSpeed);
             }
             sliderShader = Mathf.Lerp(0, 1, time * transitionSpeed);
-            // Fires on every frame that sliderShader stays at 1.
+            // Fires once, when the fade-in reaches 1.
             if (sliderShader == 1)
             {
+                animateOn = false;
                 whenTransitionIsDone.Invoke();
             }
         }

@@ -101,10 +101,9 @@ public class ShaderSlider : MonoBehaviour
         }
 
 
-        if (disableImageWhenZero)
+        if (disableImageWhenZero && GetComponent<Image>())
         {
-            // Needs an Image even on the renderer path; the Image is hidden when nearly invisible,
-            // below 0.001.
+            // The Image, when there is one, is hidden when nearly invisible, below 0.001.
             GetComponent<Image>().enabled = sliderShader > 0.001f;
         }
 

@@ -45,9 +45,10 @@ public class ShaderSliderWithGradient : MonoBehaviour
                 soundToFade.volume = Mathf.Lerp(0, 1, time * transitionSpeed);
             }
             sliderShader = Mathf.Lerp(1, 0, time * transitionSpeed);
-            // This only equals 1 at the start of the fade-out, not at its end.
-            if (sliderShader == 1)
+            // Fires once, when the fade-out reaches 0.
+            if (sliderShader == 0)
             {
+                animateOff = false;
                 whenTransitionIsDone.Invoke();
             }
 
@@ -59,9 +60,10 @@ public class ShaderSliderWithGradient : MonoBehaviour
                 soundToFade.volume = Mathf.Lerp(1, 0, time * transitionSpeed);
             }
             sliderShader = Mathf.Lerp(0, 1, time * transitionSpeed);
-            // Invoked on every fixed step after the fade-in reaches 1.
+            // Fires once, when the fade-in reaches 1.
             if (sliderShader == 1)
             {
+                animateOn = false;
                 whenTransitionIsDone.Invoke();
             }
         }

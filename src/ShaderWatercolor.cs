@@ -73,9 +73,10 @@ public class ShaderWatercolor : MonoBehaviour
                 soundToFade.volume = Mathf.Lerp(0, 1, time * transitionSpeed);
             }
             sliderShader = Mathf.Lerp(1, 0, time * transitionSpeed);
-            // True only on the first frame of the fade-out.
-            if (sliderShader == 1)
+            // Fires once, when the fade-out reaches 0.
+            if (sliderShader == 0)
             {
+                animateOff = false;
                 whenTransitionIsDone.Invoke();
             }
 
@@ -87,9 +88,10 @@ public class ShaderWatercolor : MonoBehaviour
                 soundToFade.volume = Mathf.Lerp(1, 0, time * transitionSpeed);
             }
             sliderShader = Mathf.Lerp(0, 1, time * transitionSpeed);
-            // Fires on every frame once the fade-in has completed.
+            // Fires once, when the fade-in reaches 1.
             if (sliderShader == 1)
             {
+                animateOn = false;
                 whenTransitionIsDone.Invoke();
             }
         }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Walks by a constant force and turns back after a random interval, or while an enemy-layer
-/// trigger overlaps it, whenever the flip object's down axis points back at this body.
+/// trigger overlaps it, whenever it walks towards that enemy.
 /// </summary>
 public class SimpleNPC : MonoBehaviour
 {
@@ -35,10 +35,10 @@ public class SimpleNPC : MonoBehaviour
         }
         else if(fleeing)
         {
-            var angle = Vector3.Angle(swapObject.transform.up * -1, transform.position - swapObject.transform.position);
-            // Within 10 degrees, so it keeps flipping every step while the condition holds;
-            // currentTime is reset so the wander timer restarts after fleeing.
-            if(angle < 10)
+            var angle = Vector3.Angle(force.force, fleeFromObject.transform.position - transform.position);
+            // Only while heading at the enemy, so one flip sends it away; currentTime is reset so
+            // the wander timer restarts after fleeing.
+            if(angle < 90)
             {
                 swapObject.transform.localScale = Vector3.Scale(swapObject.transform.localScale, swapAxis);
                 force.force *= -1;

@@ -28,8 +28,8 @@ public class SpearTowardsMouse : MonoBehaviour
 
         relativeTorque -= body.angularVelocity * damping;
 
-        // Signed angle, so any negative angle also takes the reduced torque.
-        if (angle < 15)
+        // Either side within 15 degrees takes the reduced torque.
+        if (Mathf.Abs(angle) < 15)
         {
             relativeTorque *= .4f;
         }

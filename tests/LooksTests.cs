@@ -16,11 +16,12 @@ public class LooksTests : GameTest
     [Fact]
     public void ShadersWriteTheirPropertiesAndFadeAtTheirSpeed()
     {
-        foreach (var type in new[] { typeof(ShaderSlider), typeof(ShaderImage), typeof(ShaderWatercolor), typeof(ShaderBackgroundStyle), typeof(ShaderSliderWithGradient) })
+        foreach (var (type, onImage) in new[] { (typeof(ShaderSlider), true), (typeof(ShaderSlider), false), (typeof(ShaderImage), true),
+                                                (typeof(ShaderWatercolor), false), (typeof(ShaderBackgroundStyle), false), (typeof(ShaderSliderWithGradient), false) })
         {
             var go = new GameObject();
             var mat = Mat();
-            if (type == typeof(ShaderImage) || type == typeof(ShaderSlider)) go.AddComponent<Image>().material = mat;
+            if (onImage) go.AddComponent<Image>().material = mat;
             else go.AddComponent<MeshRenderer>().sharedMaterial = mat;
             dynamic s = go.AddComponent(type);
             type.GetField("Palette")?.SetValue(s, Ramp(Color.red, Color.blue, 0.6f));
@@ -30,20 +31,15 @@ public class LooksTests : GameTest
             s.whenTransitionIsDone.AddListener((UnityAction)(() => done++));
             s.Transition(true);
             Step(10);
-            mat = go.GetComponent<Image>()?.material ?? mat;
+            mat = go.GetComponent<Image>()?.material ?? go.GetComponent<Renderer>().sharedMaterial;
             Assert.Equal("0.40 0.60 7 3", FormattableString.Invariant($"{mat.GetFloat("_VisiblePixel"):0.00} {sound.volume:0.00} {mat.GetFloat("_NoiseScale")} {mat.GetFloat("_AnimationSpeed")}"));
             if (!type.Name.StartsWith("ShaderSlider"))
                 Assert.Equal((new Color(0, 0, 1, 0.6f), true), (mat.GetColorArray("colorPalette")[1], mat.HasProperty("_Slider2")));
             Step(20);
-            int sofar = done;
-            Step();
-            if (type != typeof(ShaderSlider)) Assert.Equal((1f, sofar + 1), (mat.GetFloat("_VisiblePixel"), done));
-            else
-            {
-                s.Transition(false);
-                Step(30);
-                Assert.Equal((0f, 2, false), (mat.GetFloat("_VisiblePixel"), done, go.GetComponent<Image>().enabled));
-            }
+            Assert.Equal((1f, 1), (mat.GetFloat("_VisiblePixel"), done));
+            s.Transition(false);
+            Step(30);
+            Assert.Equal((0f, 2, type == typeof(ShaderImage)), (mat.GetFloat("_VisiblePixel"), done, go.GetComponent<Image>()?.enabled ?? false));
         }
     }
 

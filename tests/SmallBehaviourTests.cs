@@ -29,6 +29,8 @@ public class SmallBehaviourTests : GameTest
         Object.Destroy(b[2].gameObject);
         SetAxis("Vertical", 1); Step(5);
         Assert.Equal((1, 2), (menu.buttonIndex, menu.buttons.Count));
+        SetAxis("Vertical", 0); Object.Destroy(b[1].gameObject); Step(2);
+        Assert.Equal((0, true), (menu.buttonIndex, b[0].isSelected));
         AddScene("Shop", () => { });
         menu.EnterScene("");
         Assert.Equal("Log: null name on scene :(", Log.Single());
@@ -112,6 +114,7 @@ public class SmallBehaviourTests : GameTest
         npc.swapAxis = new Vector3(-1, 1, 1);
         npc.minSwapTime = npc.maxSwapTime = 0.51f; npc.enemyLayers = 1 << 9;
         var enemy = Make<BoxCollider2D>(); enemy.gameObject.layer = 9;
+        enemy.transform.position = new Vector3(-2, 0, 0);
         float Heading() { Step(); return npc.force.force.x; }
         Step(24);
         Assert.Equal(1, Heading());
@@ -120,7 +123,7 @@ public class SmallBehaviourTests : GameTest
         TriggerStay(body, Make<BoxCollider2D>());
         Assert.Equal(-1, Heading());
         TriggerStay(body, enemy);
-        Assert.Equal((1f, -1f), (Heading(), Heading()));
+        Assert.Equal((1f, 1f), (Heading(), Heading()));
         TriggerExit(body, enemy);
         Step(24);
         Assert.Equal(-1, Heading());
