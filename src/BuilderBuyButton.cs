@@ -34,7 +34,5 @@ public class BuilderBuyButton : MonoBehaviour {
 
     public void Update()
     {
-        var container = MM_Manager.instance.userContainer;
-        var cost = BuilderManager.instance.currentCost;
     }
 }

@@ -48,7 +48,6 @@ public class BuilderManager : MonoBehaviour {
     {
         placedParts.Add(newPart);
 
-        var entry = MM_Manager.instance.partCatalogue.getEntry(newPart.partNumber);
         RecomputeMonsterStats();
     }
 
@@ -114,10 +113,8 @@ public class BuilderManager : MonoBehaviour {
             // Sockets of the dragged part and of the parts below it are skipped, so the socket
             // graph never gets a loop.
             if (dragged.HoldsPart(part)) continue;
-            int i = 0;
             foreach (var emptySocket in part.EmptySockets)
             {
-                i++;
                 float distance = Vector2.Distance(fromPosition, emptySocket.transform.position);
                 if (distance <= closestDistance)
                 {
@@ -294,8 +291,8 @@ public class BuilderManager : MonoBehaviour {
         // when its child snaps onto it.
         foreach (var conn in monster.connections)
         {
-            var child = instantiatedParts[(int)conn.childPartIndex].GetComponent<BuilderPart>();
-            var socket = instantiatedParts[(int)conn.parentPartIndex].GetComponent<BuilderPart>().sockets[conn.socketIndexInParent];
+            var child = instantiatedParts[conn.childPartIndex].GetComponent<BuilderPart>();
+            var socket = instantiatedParts[conn.parentPartIndex].GetComponent<BuilderPart>().sockets[conn.socketIndexInParent];
 
             Vector2 translate = socket.transform.position - child.snapper.position;
             child.transform.position += (Vector3)translate;
@@ -374,8 +371,8 @@ public class BuilderManager : MonoBehaviour {
         // Loop and place every other part
         foreach (var conn in monster.connections)
         {
-            var gameObjChild = instantiatedInBuilder[(int)conn.childPartIndex];
-            var gameObjParent = instantiatedInBuilder[(int)conn.parentPartIndex];
+            var gameObjChild = instantiatedInBuilder[conn.childPartIndex];
+            var gameObjParent = instantiatedInBuilder[conn.parentPartIndex];
             var buildChild = gameObjChild.GetComponent<InfoForBuildMode>();
             var buildParent = gameObjParent.GetComponent<InfoForBuildMode>();
             var buildSocket = buildParent.socketPositions[conn.socketIndexInParent];
@@ -385,8 +382,8 @@ public class BuilderManager : MonoBehaviour {
             Vector3 childPos = gameObjParent.transform.InverseTransformPoint(buildSocket.position);
             Vector3 parentPos = gameObjChild.transform.InverseTransformPoint(buildChild.pivotPosition.position);
 
-            var gameInstanceChild = instantiatedInGame[(int)conn.childPartIndex];
-            var gameInstanceParent = instantiatedInGame[(int)conn.parentPartIndex];
+            var gameInstanceChild = instantiatedInGame[conn.childPartIndex];
+            var gameInstanceParent = instantiatedInGame[conn.parentPartIndex];
 
             Vector3 childPosInGame = gameInstanceParent.transform.TransformVector(childPos);
             Vector3 parentPosInGame = gameInstanceChild.transform.TransformVector(parentPos);

@@ -46,7 +46,7 @@ public class PlayerInventory : MonoBehaviour
 		{
 			// Any spell already in the slot is dropped as loot two units above the player before
 			// it is replaced.
-			var drop = LootManager.instance.SpawnLoot(transform.position + new Vector3(0, 2), spells.SpellLoot[slot]);
+			LootManager.instance.SpawnLoot(transform.position + new Vector3(0, 2), spells.SpellLoot[slot]);
 		} 
 		
 		spells.SetSpell(slot, loot.spell, loot);

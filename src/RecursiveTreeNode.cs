@@ -125,7 +125,6 @@ public class RecursiveTreeNode : MonoBehaviour
     /// </summary>
     protected Vector3 GetPositionInCanvas(RecursiveTreeNode node)
     {
-        var canvasRect = RecursiveTreeMaster.instance.canvas.GetComponent<RectTransform>().rect;
         return RecursiveTreeMaster.instance.canvas.transform.InverseTransformPoint(node.transform.position);
     }
 }
