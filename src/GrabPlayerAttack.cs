@@ -51,9 +51,9 @@ public class GrabPlayerAttack : MonsterAttack
             {
                 // Direction is normalized so the pull strength depends only on
                 // pullForceWhileCharging, not on how far away the player is.
-                Vector2 gra = (playerPosition - grabber.position);
-                gra.Normalize();
-                grabber.AddForce(gra * pullForceWhileCharging);
+                Vector2 toPlayer = (playerPosition - grabber.position);
+                toPlayer.Normalize();
+                grabber.AddForce(toPlayer * pullForceWhileCharging);
             }
         }
         // A grab lasts until grabbedForSeconds passes grabDuration or the player moves past
@@ -73,8 +73,8 @@ public class GrabPlayerAttack : MonsterAttack
                 {
                     // Impulse grows with distance from the limb root; at 2 units away the player
                     // gets 200 units of impulse back toward the root each physics step.
-                    Vector2 pos_difference = limb.root.position - playerPosition;
-                    grabJoint.connectedBody.AddForce(pos_difference * 100, ForceMode2D.Impulse);
+                    Vector2 playerToRoot = limb.root.position - playerPosition;
+                    grabJoint.connectedBody.AddForce(playerToRoot * 100, ForceMode2D.Impulse);
                 }
             }
         }

@@ -23,7 +23,7 @@ public class KillMonstersOnScreen : MonoBehaviour
 
             // The slow motion lasts 0.11 s of scaled time, which is about 0.55 s real time at
             // timeScale 0.2.
-            StartCoroutine(ie(0.11f));
+            StartCoroutine(SlowMotion(0.11f));
             GetComponent<ParticleSystem>().Play();
             GetComponent<AudioSource>().Play();
             GetComponent<SpriteRenderer>().enabled = false;
@@ -34,7 +34,7 @@ public class KillMonstersOnScreen : MonoBehaviour
         }
     }
 
-    internal static System.Collections.IEnumerator ie(float timeToWait)
+    internal static System.Collections.IEnumerator SlowMotion(float timeToWait)
     {
         Time.timeScale = 0.2f;
         yield return new WaitForSeconds(timeToWait);

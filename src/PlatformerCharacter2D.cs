@@ -157,8 +157,8 @@ public class PlatformerCharacter2D : MonoBehaviour
             {
                 // Force is proportional to the gap between target and current x speed, e.g. target
                 // 10, current 4 gives 6.
-                float up = (velo - m_Rigidbody2D.velocity).x;
-                m_Rigidbody2D.AddForce(Vector3.right * up * m_moveWithForce * Time.fixedDeltaTime);
+                float speedGap = (velo - m_Rigidbody2D.velocity).x;
+                m_Rigidbody2D.AddForce(Vector3.right * speedGap * m_moveWithForce * Time.fixedDeltaTime);
                 if (m_Grounded)
                 {
                     // A small upward nudge each grounded step while moving by force.

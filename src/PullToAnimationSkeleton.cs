@@ -48,13 +48,13 @@ public class PullToAnimationSkeleton : MonoBehaviour
 
     void GoToAnimation(float strength, Transform physicsChild, Transform animationChild, ref Vector2 velocity)
     {
-        var parts = physicsChild.GetComponent<Rigidbody2D>();
+        var body = physicsChild.GetComponent<Rigidbody2D>();
         var delta = animationChild.position - physicsChild.position;
         // The velocity is passed by reference, so the damping state carries over between frames.
         var updatedPosition = Vector2.SmoothDamp(physicsChild.position, animationChild.position, ref velocity, 0.07f, 1000, Time.deltaTime);
         physicsChild.position = updatedPosition;
         // The impulse uses the gap measured before the move, pushing the body toward the bone as
         // well.
-        parts.AddForce(delta.normalized * strength, ForceMode2D.Impulse);
+        body.AddForce(delta.normalized * strength, ForceMode2D.Impulse);
     }
 }

@@ -56,13 +56,13 @@ public class PunchAttack : MonsterAttack {
         if (!base.CanAttack())
             return false;
 
-        bool distance = Vector2.Distance(puncher.position, targetPosition) < activationRange;
+        bool inRange = Vector2.Distance(puncher.position, targetPosition) < activationRange;
 
         // With useTriggerAsRange, feedbackRadius (the trigger's full width) is the range, measured
         // from this transform rather than from puncher.
         if (useTriggerAsRange && Vector2.Distance(transform.position, targetPosition) >= feedbackRadius)
             return false;
-        if (!useTriggerAsRange && !distance)
+        if (!useTriggerAsRange && !inRange)
             return false;
 
         Vector2 upPosition = puncher.position - limbRoot.position;
@@ -128,8 +128,8 @@ public class PunchAttack : MonsterAttack {
             {
                 // Spreads the impulse over impulseDuration; with 210, a 0.02 step and 0.09, each
                 // step gives about 46.7 times the average mass until remainingImpulse runs out.
-                float timeRatio = impulseStrength * (puncher.mass + limbRoot.mass) / 2 * Time.fixedDeltaTime / impulseDuration;
-                thisImpulse = Mathf.Min(remainingImpulse, timeRatio);
+                float stepImpulse = impulseStrength * (puncher.mass + limbRoot.mass) / 2 * Time.fixedDeltaTime / impulseDuration;
+                thisImpulse = Mathf.Min(remainingImpulse, stepImpulse);
             }
 
             // Averages the direction to the target locked at charge start with its current
@@ -150,8 +150,8 @@ public class PunchAttack : MonsterAttack {
             ContactFilter2D contactFilter = new ContactFilter2D();
             contactFilter.layerMask = 1 << GetComponentInParent<MonsterMind>().target.layer;
             contactFilter.useLayerMask = true;
-            int colliders = damageTrigger.OverlapCollider(contactFilter, overlapColliderResults);
-            if (colliders > 0)
+            int hitCount = damageTrigger.OverlapCollider(contactFilter, overlapColliderResults);
+            if (hitCount > 0)
             {
                 List<Killable> hit = new List<Killable>();
                 // OverlapCollider fills the array from the front; the loop stops at the first null

@@ -44,15 +44,15 @@ public class QualitySlider : MonoBehaviour
     public void ValueChanged(float value)
     {
         // Truncates the slider value; wholeNumbers keeps it integral once set up.
-        int value2 = (int)value;
+        int level = (int)value;
         // The second argument also applies expensive changes such as anti-aliasing immediately.
-        QualitySettings.SetQualityLevel(value2, true);
-        PlayerPrefs.SetInt("qualitylevel", value2);
-        _text.text = QualitySettings.names[value2];
+        QualitySettings.SetQualityLevel(level, true);
+        PlayerPrefs.SetInt("qualitylevel", level);
+        _text.text = QualitySettings.names[level];
 
         // Level 0 turns post effects off; any other level turns them back on, and the flag stored
         // in PlayerPrefs keeps them from being toggled twice.
-        if (value2 == 0)
+        if (level == 0)
         {
             if (PlayerPrefs.GetInt("usePostEffects", 1) != 0)
             {

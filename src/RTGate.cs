@@ -58,13 +58,13 @@ public class RTGate : RecursiveTreeNode
     ///<para/>linkToFront-> Should the gate link to the front(right side) nodes, or the back(left sight) nodes. </summary>
     public void LinkToNodes(List<RTNode> nodeChunk, bool linkToFront)
     {
-        // Keeps the two nodes nearest by x only. distY0 starts above distY so the first node goes
-        // to slot 0. Example: distances 5, 3, 8 give [3, 5]. Nodes 10000 or more away are never
-        // picked.
+        // Keeps the two nodes nearest by x only. secondClosestDistance starts above closestDistance
+        // so the first node goes to slot 0. Example: distances 5, 3, 8 give [3, 5]. Nodes 10000 or
+        // more away are never picked.
         RTNode[] closestNodes = new RTNode[2] { null, null };
 
-        float distY = 10000f;
-        float distY0 = 20000f;
+        float closestDistance = 10000f;
+        float secondClosestDistance = 20000f;
         foreach (RTNode node in nodeChunk)
         {
             if (node == null) continue;
@@ -79,19 +79,19 @@ public class RTGate : RecursiveTreeNode
                 dist = positionInCanvas.x - node.positionInCanvas.x;
             }
 
-            if (dist < distY) //closest
+            if (dist < closestDistance) //closest
             {
                 closestNodes[1] = closestNodes[0];
                 closestNodes[0] = node;
 
-                distY0 = distY;
-                distY = dist;
+                secondClosestDistance = closestDistance;
+                closestDistance = dist;
             }
 
-            else if (dist < distY0) //second cloests
+            else if (dist < secondClosestDistance) //second cloests
             {
                 closestNodes[1] = node;
-                distY0 = dist;
+                secondClosestDistance = dist;
             }
 
         }
@@ -123,7 +123,7 @@ public class RTGate : RecursiveTreeNode
             // strictly to its right.
             if (nodeA.connectedNodes.Count >= 1) continue;
 
-            RTNode node_transform = null;
+            RTNode closestNode = null;
             float distance = 10000f;
 
             foreach (RTNode nodeB in nodeChunk)
@@ -141,17 +141,17 @@ public class RTGate : RecursiveTreeNode
 
                 if (distNodeToNode < distance)
                 {
-                    node_transform = nodeB;
+                    closestNode = nodeB;
                     distance = distNodeToNode;
                 }
             }
 
-            if (node_transform != null)
+            if (closestNode != null)
             {
-                nodeA.connectedNodes.Add(node_transform);
+                nodeA.connectedNodes.Add(closestNode);
                 // totalOtherConnections counts incoming links. The second pass uses it to find
                 // nodes that still have no input.
-                node_transform.totalOtherConnections++;
+                closestNode.totalOtherConnections++;
             }
         }
 
@@ -162,7 +162,7 @@ public class RTGate : RecursiveTreeNode
             // same x or to its left.
             if (nodeB.totalOtherConnections >= 1) continue;
 
-            RTNode node_transform = null;
+            RTNode closestNode = null;
             float distance = 10000f;
 
             foreach (RTNode nodeA in nodeChunk)
@@ -190,15 +190,15 @@ public class RTGate : RecursiveTreeNode
                 if (distNodeToNode < distance)
                 {
 
-                    node_transform = nodeA;
+                    closestNode = nodeA;
                     distance = distNodeToNode;
                 }
 
             }
 
-            if (node_transform != null)
+            if (closestNode != null)
             {
-                node_transform.connectedNodes.Add(nodeB);
+                closestNode.connectedNodes.Add(nodeB);
                 nodeB.totalOtherConnections++;
             }
 
@@ -241,16 +241,16 @@ public class RTGate : RecursiveTreeNode
     {
         // Each line is parented to the node it starts from and stored in that node's lines. The
         // "Line" resource must carry a LineRenderer.
-        foreach (RTNode node_transform in nodeChunk)
+        foreach (RTNode node in nodeChunk)
         {
-            foreach (RecursiveTreeNode connection in node_transform.connectedNodes)
+            foreach (RecursiveTreeNode connection in node.connectedNodes)
             {
-                LineRenderer line = Instantiate(Resources.Load("Line") as GameObject, node_transform.transform).GetComponent<LineRenderer>();
+                LineRenderer line = Instantiate(Resources.Load("Line") as GameObject, node.transform).GetComponent<LineRenderer>();
 
-                line.SetPosition(0, node_transform.transform.position);
+                line.SetPosition(0, node.transform.position);
                 line.SetPosition(1, connection.transform.position);
 
-                node_transform.lines.Add(line);
+                node.lines.Add(line);
             }
         }
         foreach (RecursiveTreeNode connection in connectedNodes)

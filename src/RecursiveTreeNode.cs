@@ -85,7 +85,7 @@ public class RecursiveTreeNode : MonoBehaviour
             {
                 var node = Instantiate(_outputNodes[index], transform);
                 node.gameObject.name = _outputNodes[index].name;
-                var childRectTransform = node.GetComponent<RectTransform>().rect;
+                var childRect = node.GetComponent<RectTransform>().rect;
 
                 var additiveDistance = Random.Range(randomDistance.x, randomDistance.y);
                 // Each child is first pushed straight up from this node by a random distance, then
@@ -98,10 +98,10 @@ public class RecursiveTreeNode : MonoBehaviour
                 var position = GetPositionInCanvas(node);
                 // A child whose rect would cross the canvas edge is destroyed. The branch also
                 // stops, so its remaining siblings are never spawned.
-                if (position.x + childRectTransform.width / 2f > canvasRect.width / 2f
-                    || position.x - childRectTransform.width / 2f < -canvasRect.width / 2f
-                    || position.y + childRectTransform.height / 2f > canvasRect.height / 2f
-                    || position.y - childRectTransform.height / 2f < -canvasRect.height / 2f)
+                if (position.x + childRect.width / 2f > canvasRect.width / 2f
+                    || position.x - childRect.width / 2f < -canvasRect.width / 2f
+                    || position.y + childRect.height / 2f > canvasRect.height / 2f
+                    || position.y - childRect.height / 2f < -canvasRect.height / 2f)
                 {
                     Destroy(node.gameObject);
                     settings.runningCoroutines--;

@@ -74,9 +74,9 @@ public class SaveLoadScript : MonoBehaviour
             Directory.CreateDirectory(_pathToSave);
         }
 
-        var directoryInfo = Directory.GetDirectories(_pathToSave);
+        var directories = Directory.GetDirectories(_pathToSave);
 
-        foreach (var directory in directoryInfo)
+        foreach (var directory in directories)
         {
             // Strips the base path so only folder names are listed, e.g. "<base>slot1" gives
             // "slot1".
@@ -158,9 +158,9 @@ public class SaveLoadScript : MonoBehaviour
                 if (float.TryParse(sr.ReadLine(), out mergeDist))
                     RTSettings.mergeDistance = mergeDist;
 
-                bool hideNodes_result;
-                if (bool.TryParse(sr.ReadLine(), out hideNodes_result))
-                    map.hideNodes = hideNodes_result;
+                bool hideNodes;
+                if (bool.TryParse(sr.ReadLine(), out hideNodes))
+                    map.hideNodes = hideNodes;
             }
         }
 

@@ -35,7 +35,7 @@ public class SpriteCycle : MonoBehaviour
 			if (scale > 0)mPosition /= scale;
 
 			//Width of all children sprites
-			Vector3 vector = Vector3.zero;
+			Vector3 nextLocalPosition = Vector3.zero;
 			// Each call first lays the sprites edge to edge from local 0, summing their widths,
 			// then shifts them.
 			totalWidth = 0; 
@@ -47,8 +47,8 @@ public class SpriteCycle : MonoBehaviour
 				if(spriteRenderer && spriteRenderer.sprite)
 				{
 					//Adjust sprite by going left to right
-					spriteRenderer.transform.localPosition = vector;
-					vector.x += spriteRenderer.sprite.bounds.size.x;
+					spriteRenderer.transform.localPosition = nextLocalPosition;
+					nextLocalPosition.x += spriteRenderer.sprite.bounds.size.x;
 					totalWidth += spriteRenderer.sprite.bounds.size.x;
 				}
 			}
