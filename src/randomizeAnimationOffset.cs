@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The class name does not match the file name.
+/// Starts the Animator's current state at a random point, so copies of one object don't animate in step.
 /// </summary>
 public class randomizeAnimationOffset : MonoBehaviour {
 
