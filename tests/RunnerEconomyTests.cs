@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using static UnityEngine.EngineHost;
 
-// Jobs 20 to 25: the runner's economy, store, loot, leaderboard and ads.
+// The runner's economy, store, loot, leaderboard and ads.
 public class RunnerEconomyTests : GameTest
 {
     PlatformerCharacter2D player;

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using H = UnityEngine.EngineHost;
 
-// Runner play: jobs 16-19, 26 and 27.
+// Runner play: running, jumping, casting, the death wall, the intro, kills, restarts and culling.
 public class RunnerTests : GameTest
 {
     PlatformerCharacter2D pc;
