@@ -479,14 +479,14 @@ public class BuilderManager : MonoBehaviour {
     }
 
     // Used as the save key of a monster template
-    static ulong CalculateHash(string read)
+    static ulong CalculateHash(string text)
     {
         // An FNV-style multiply-add over UTF-16 chars; ulong overflow wraps silently, which the
         // hash relies on.
         ulong hashedValue = 3074457345618258791ul;
-        for (int i = 0; i < read.Length; i++)
+        for (int i = 0; i < text.Length; i++)
         {
-            hashedValue += read[i];
+            hashedValue += text[i];
             hashedValue *= 3074457345618258799ul;
         }
         return hashedValue;

@@ -120,9 +120,9 @@ public class PlatformerControls : MonoBehaviour
         if (spell != null && spell.CastSpellFromPlayer()) {
             foreach (var orb in orbs) 
             {
-                var apply = Random.insideUnitCircle;
-                apply.Normalize();
-                orb.AddForce(apply * orbImpulseOnCast, ForceMode2D.Impulse);
+                var pushDirection = Random.insideUnitCircle;
+                pushDirection.Normalize();
+                orb.AddForce(pushDirection * orbImpulseOnCast, ForceMode2D.Impulse);
             }
             success = true;
         }

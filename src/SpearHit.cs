@@ -71,8 +71,8 @@ public class SpearHit : MonoBehaviour
 
         // Relative speed times 30 minus 20, e.g. 2 units per second gives 40; speeds under about
         // 0.67 give nothing after clamping.
-        float momentum = collision.contacts[0].relativeVelocity.magnitude * impulseMultiplier - ignoreImpulsesBelow;
-        var clamped = Mathf.Clamp(momentum, 0, maxImpulse);
+        float impulse = collision.contacts[0].relativeVelocity.magnitude * impulseMultiplier - ignoreImpulsesBelow;
+        var clamped = Mathf.Clamp(impulse, 0, maxImpulse);
         // Clamped impulses of 1 or less are ignored.
         if (clamped > 1)
         {

@@ -86,8 +86,8 @@ public class TapToPlace : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDr
             BeginDrag(gesture.FocusX, gesture.FocusY);
             // Moves the camera's look-at target against the finger, scaled down 25 times: a
             // 50-pixel drag shifts it 2 units.
-            Vector3 dt = new Vector3(-panGesture.DeltaX, -panGesture.DeltaY, 0.0f) / 25.0f;
-            lookAtTarget.transform.position += dt;
+            Vector3 delta = new Vector3(-panGesture.DeltaX, -panGesture.DeltaY, 0.0f) / 25.0f;
+            lookAtTarget.transform.position += delta;
         }
     }
 
@@ -179,10 +179,10 @@ public class TapToPlace : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDr
     {
         // Converts the previous and current pointer positions to world space, so the target moves
         // by the world distance the finger covered and the dragged point stays under it.
-        Vector2 ppos = Camera.main.ScreenToWorldPoint(eventData.position - eventData.delta);
-        Vector2 npos = Camera.main.ScreenToWorldPoint(eventData.position);
-        Vector2 dt = npos - ppos;
-        lookAtTarget.transform.position -= (Vector3)dt;
+        Vector2 previousPos = Camera.main.ScreenToWorldPoint(eventData.position - eventData.delta);
+        Vector2 newPos = Camera.main.ScreenToWorldPoint(eventData.position);
+        Vector2 delta = newPos - previousPos;
+        lookAtTarget.transform.position -= (Vector3)delta;
     }
     
     public  void    OnBeginDrag(PointerEventData eventData)
